@@ -16,7 +16,7 @@ namespace ProductionControl.Domain.Services.ModifyServices.Revisions
             entityTarget.Modify(entitySourse, e => e.CommissionChairman);
             if (entityTarget.Commissioners == null)
                 entityTarget.Commissioners = new System.Collections.ObjectModel.Collection<Entities.OrganizationStructures.Worker>();
-            entityTarget.Commissioners.Modify(entitySourse.Commissioners);
+            entityTarget.Commissioners.Modify<Entities.OrganizationStructures.Worker, int>(entitySourse.Commissioners);
         }
     }
 }

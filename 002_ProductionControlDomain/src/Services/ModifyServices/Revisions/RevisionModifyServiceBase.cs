@@ -25,7 +25,7 @@ namespace ProductionControl.Domain.Services.ModifyServices.Revisions
             // in CaseModifyService.
             if (entityTarget.RevisionObjectTypes == null)
                 entityTarget.RevisionObjectTypes = new System.Collections.ObjectModel.Collection<Entities.MethodologicalMaterials.RevisionObjectTypeCatalog.RevisionObjectType>();
-            entityTarget.RevisionObjectTypes.Modify(entitySourse.RevisionObjectTypes);
+            entityTarget.RevisionObjectTypes.Modify<Entities.MethodologicalMaterials.RevisionObjectTypeCatalog.RevisionObjectType, int>(entitySourse.RevisionObjectTypes);
         }
     }
 }
