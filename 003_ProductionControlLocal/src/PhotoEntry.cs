@@ -20,3 +20,8 @@ public class PhotoEntry
     /// </summary>
     public PhotoEntry() { }
 }
+
+/// <summary>The derived photo entry that PhotoEntry's XmlInclude names; it adds no members.</summary>
+public class RootLocatedPhotoEntry : PhotoEntry
+{
+}
