@@ -129,7 +129,7 @@ namespace ProductionControl.Local {
             // Tunnelling events reach the surface before a child element can handle and swallow
             // the drag.
             surface.PreviewDragOver += (sender, args) => {
-                bool photoMove = args.Data.GetDataPresent("Welbero.Photo");
+                bool photoMove = args.Data.GetDataPresent(PhotoDrag.Format);
                 bool accepted = photoMove || args.Data.GetDataPresent(DataFormats.FileDrop);
                 hint.Text = photoMove ? "Отпустите фото — переместить в этот пункт" : "Отпустите фото — добавить к этому пункту";
                 hint.Visibility = accepted ? Visibility.Visible : Visibility.Collapsed;
@@ -155,8 +155,8 @@ namespace ProductionControl.Local {
                 surface.BorderThickness = thickness;
                 // The in-app format is checked first, so data carrying both formats counts as a
                 // move, not as a copy of files.
-                if (args.Data.GetDataPresent("Welbero.Photo")) {
-                    PhotoTransfer.Move(ui, view, args.Data.GetData("Welbero.Photo") as PhotoDragItem, args.OriginalSource as DependencyObject);
+                if (args.Data.GetDataPresent(PhotoDrag.Format)) {
+                    PhotoTransfer.Move(ui, view, args.Data.GetData(PhotoDrag.Format) as PhotoDragItem, args.OriginalSource as DependencyObject);
                     args.Handled = true;
                     return;
                 }
