@@ -52,6 +52,22 @@ public static class ObjectHeadings
         return heading;
     }
 
+    /// <summary>Moves one text row into the block of <paramref name="objectId"/>; the other rows keep their objects.</summary>
+    public static void Assign(Act act, ActRow row, string? objectId)
+    {
+        // A heading before the row gives it the object, and one before the next row keeps the
+        // row's old object for the rows after it. Consolidate then merges the repeated headings.
+        Sync(act);
+        int index = act.Rows.IndexOf(row);
+        if (index + 1 < act.Rows.Count && !act.ObjectHeadings.Any(h => h.BeforeRowId == act.Rows[index + 1].Id))
+        {
+            act.ObjectHeadings.Add(new ObjectHeading { Id = Guid.NewGuid().ToString(), BeforeRowId = act.Rows[index + 1].Id, ObjectId = row.ObjectId });
+        }
+        act.ObjectHeadings.Add(new ObjectHeading { Id = Guid.NewGuid().ToString(), BeforeRowId = row.Id, ObjectId = objectId });
+        Sync(act);
+        Consolidate(act);
+    }
+
     /// <summary>Moves rows intact until every occupied object is contiguous.</summary>
     /// <param name="act">Active act.</param>
     /// <returns>True when the global order changed.</returns>

@@ -43,7 +43,7 @@ namespace ProductionControl.Local
                     if (unit == null) return;
                     objectId = InspectionScope.Include(View.Ui.State, Act, unit).Id;
                 }
-                View.Row.ObjectId = objectId;
+                ObjectHeadings.Assign(Act, View.Row, objectId);
                 UiChanges.Mark(View.Ui);
             };
             editor.DropDownOpened += delegate { Refresh(); };

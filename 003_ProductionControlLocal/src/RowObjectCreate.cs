@@ -97,7 +97,7 @@ namespace ProductionControl.Local
                     value.ParentId == parentId && string.Equals(value.Name, name.Text.Trim(), StringComparison.CurrentCultureIgnoreCase));
                 OrgUnit unit = existing ?? StructureService.Add(view.Ui.State, name.Text, parentId);
                 InspectionObject obj = InspectionScope.Include(view.Ui.State, view.Ui.Current, unit);
-                view.Row.ObjectId = obj.Id;
+                ObjectHeadings.Assign(view.Ui.Current, view.Row, obj.Id);
                 UiChanges.Mark(view.Ui);
                 // Clearing the fingerprint makes Navigation.Refresh rebuild, so the new unit
                 // appears.
