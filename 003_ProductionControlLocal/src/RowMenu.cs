@@ -35,6 +35,12 @@ namespace ProductionControl.Local
             // Move checks only the list bounds. The same-object rule lives in the menu's
             // IsEnabled.
             if (target < 0 || target >= rows.Count) return;
+            // The two rows swap their headings' anchors, so each heading keeps its place and the
+            // row that moves up stays in its object.
+            var atOld = ObjectHeadings.At(view.Ui.Current, rows[old].Id);
+            var atTarget = ObjectHeadings.At(view.Ui.Current, rows[target].Id);
+            foreach (var heading in atOld) heading.BeforeRowId = rows[target].Id;
+            foreach (var heading in atTarget) heading.BeforeRowId = rows[old].Id;
             rows.Move(old, target);
             UiChanges.Mark(view.Ui);
             RowFocus.Focus(view.Ui, view.Row);
