@@ -54,10 +54,12 @@ namespace ProductionControl.Domain.Entities.Revisions
 		/// </summary>
 		public void SetValidStatus(DateTime? completedAt)
 		{
-			if(Status != RevisionStatus.Completed && Children.All(e => e.Status == RevisionStatus.Completed))
+			if(Children.All(e => e.Status == RevisionStatus.Completed))
 			{
+				// A group already completed keeps its date.
+				if(Status != RevisionStatus.Completed)
+					CompletedAt = completedAt;
 				Status = RevisionStatus.Completed;
-				CompletedAt = completedAt;
 			}
 			else if(Status != RevisionStatus.Planned && Children.All(e => e.Status == RevisionStatus.Planned))
 			{
