@@ -27,17 +27,17 @@ namespace ProductionControl.Local
             XNamespace m = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
             foreach (var pair in XDocument.Parse(CatalogSheet.Meta(plan.Revision)).Descendants(m + "row").Select(row => row.Elements(m + "c").Select(cell => XlsxReader.CellValue(cell, null, m)).ToList()))
             {
-                var found = meta.Where(row => CatalogRowParser.Cell(row, "A") == pair[0]).Select(row => CatalogRowParser.Cell(row, "B")).FirstOrDefault();
+                var found = meta.Where(row => ExcelExchange.Cell(row, "A") == pair[0]).Select(row => ExcelExchange.Cell(row, "B")).FirstOrDefault();
                 if (found == pair[1] || pair[0] == "Revision" && !checkRevision) continue;
                 throw new InvalidDataException(pair[0] == "Revision" ? "Каталог изменился после выгрузки этой книги. Выгрузите каталог заново и внесите изменения в новую книгу." : "Книга не является выгрузкой каталога нарушений.");
             }
-            if (rows.Count == 0 || CatalogSheet.Headers.Where((header, index) => CatalogRowParser.Cell(rows[0], Column(index)) != header).Any())
+            if (rows.Count == 0 || CatalogSheet.Headers.Where((header, index) => ExcelExchange.Cell(rows[0], Column(index)) != header).Any())
                 throw new InvalidDataException("Первая строка листа «" + CatalogWorkbook.Sheet + "» должна содержать заголовки: " + string.Join(", ", CatalogSheet.Headers) + ".");
             var byId = current.ToDictionary(entry => entry.Id, StringComparer.OrdinalIgnoreCase);
             var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var cells in rows.Skip(1))
             {
-                if (CatalogSheet.Headers.Select((header, index) => CatalogRowParser.Cell(cells, Column(index))).All(string.IsNullOrWhiteSpace)) continue;
+                if (CatalogSheet.Headers.Select((header, index) => ExcelExchange.Cell(cells, Column(index))).All(string.IsNullOrWhiteSpace)) continue;
                 var after = CatalogImportRow.Read(cells, byId, seen);
                 CatalogEntry before; byId.TryGetValue(after.Id, out before);
                 plan.SourceCount++;
@@ -63,18 +63,15 @@ namespace ProductionControl.Local
     {
         internal static CatalogEntry Read(Dictionary<string, string> cells, Dictionary<string, CatalogEntry> current, HashSet<string> seen, bool allowNew)
         {
-            var row = "Строка " + Cell(cells, "__RowNumber") + ": ";
-            var id = Cell(cells, "A").Trim(); var text = Cell(cells, "C").Trim();
+            var row = "Строка " + ExcelExchange.Cell(cells, "__RowNumber") + ": ";
+            var id = ExcelExchange.Cell(cells, "A").Trim(); var text = ExcelExchange.Cell(cells, "C").Trim();
             CatalogEntry before = null; Guid parsed;
             if (id.Length == 0) { if (!allowNew) throw new InvalidDataException(row + "не указан ID."); id = Guid.NewGuid().ToString(); }
             else if (!Guid.TryParse(id, out parsed) || parsed == Guid.Empty) throw new InvalidDataException(row + "неверный ID «" + id + "».");
             else if (!current.TryGetValue(id, out before)) throw new InvalidDataException(row + "ID «" + id + "» нет в каталоге.");
             else if (!seen.Add(before.Id)) throw new InvalidDataException(row + "ID «" + id + "» повторяется.");
             if (text.Length == 0) throw new InvalidDataException(row + "не заполнена формулировка нарушения.");
-            return new CatalogEntry { Id = before == null ? id : before.Id, Category = Cell(cells, "B").Trim(), Text = text, Norm = Cell(cells, "D").Trim(), Tags = Cell(cells, "E").Trim(), IsUser = before != null && before.IsUser, Critical = before != null && before.Critical, Disabled = string.Equals(Cell(cells, "F").Trim(), "Нет", StringComparison.OrdinalIgnoreCase) };
+            return new CatalogEntry { Id = before == null ? id : before.Id, Category = ExcelExchange.Cell(cells, "B").Trim(), Text = text, Norm = ExcelExchange.Cell(cells, "D").Trim(), Tags = ExcelExchange.Cell(cells, "E").Trim(), IsUser = before != null && before.IsUser, Critical = before != null && before.Critical, Disabled = string.Equals(ExcelExchange.Cell(cells, "F").Trim(), "Нет", StringComparison.OrdinalIgnoreCase) };
         }
-
-        /// <summary>A missing cell reads as "".</summary>
-        internal static string Cell(Dictionary<string, string> cells, string column) { string value; return cells.TryGetValue(column, out value) && value != null ? value : ""; }
     }
 }

@@ -71,20 +71,20 @@ namespace ProductionControl.Local
                 // leaveOpen is true so the stream stays owned by ExportFile.Write.
                 using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
                 {
-                    Put(zip, "[Content_Types].xml", new XElement(types + "Types",
+                    WordExport.Put(zip, "[Content_Types].xml", new XElement(types + "Types",
                         new XElement(types + "Default", new XAttribute("Extension", "rels"), new XAttribute("ContentType", "application/vnd.openxmlformats-package.relationships+xml")),
                         new XElement(types + "Default", new XAttribute("Extension", "xml"), new XAttribute("ContentType", "application/xml")),
                         new XElement(types + "Override", new XAttribute("PartName", "/xl/workbook.xml"), new XAttribute("ContentType", format + "sheet.main+xml")),
                         new XElement(types + "Override", new XAttribute("PartName", "/xl/styles.xml"), new XAttribute("ContentType", format + "styles+xml")),
                         sheets.Select((sheet, i) => new XElement(types + "Override", new XAttribute("PartName", "/xl/worksheets/sheet" + (i + 1) + ".xml"), new XAttribute("ContentType", format + "worksheet+xml")))).ToString());
-                    Put(zip, "_rels/.rels", new XElement(package + "Relationships", Relationship(package, "rId1", "officeDocument", "xl/workbook.xml")).ToString());
-                    Put(zip, "xl/workbook.xml", new XElement(main + "workbook", new XAttribute(XNamespace.Xmlns + "r", office),
+                    WordExport.Put(zip, "_rels/.rels", new XElement(package + "Relationships", Relationship(package, "rId1", "officeDocument", "xl/workbook.xml")).ToString());
+                    WordExport.Put(zip, "xl/workbook.xml", new XElement(main + "workbook", new XAttribute(XNamespace.Xmlns + "r", office),
                         new XElement(main + "sheets", sheets.Select((sheet, i) => new XElement(main + "sheet", new XAttribute("name", sheet.Name),
                             new XAttribute("sheetId", i + 1), sheet.Hidden ? new XAttribute("state", "hidden") : null, new XAttribute(office + "id", "rId" + (i + 1)))))).ToString());
-                    Put(zip, "xl/_rels/workbook.xml.rels", new XElement(package + "Relationships",
+                    WordExport.Put(zip, "xl/_rels/workbook.xml.rels", new XElement(package + "Relationships",
                         sheets.Select((sheet, i) => Relationship(package, "rId" + (i + 1), "worksheet", "worksheets/sheet" + (i + 1) + ".xml")),
                         Relationship(package, "rIdStyles", "styles", "styles.xml")).ToString());
-                    Put(zip, "xl/styles.xml", new XElement(main + "styleSheet",
+                    WordExport.Put(zip, "xl/styles.xml", new XElement(main + "styleSheet",
                         new XElement(main + "fonts", new XAttribute("count", 2),
                             new XElement(main + "font", new XElement(main + "sz", new XAttribute("val", 11)), new XElement(main + "name", new XAttribute("val", "Calibri"))),
                             new XElement(main + "font", new XElement(main + "b"), new XElement(main + "sz", new XAttribute("val", 11)), new XElement(main + "name", new XAttribute("val", "Calibri")))),
@@ -104,7 +104,7 @@ namespace ProductionControl.Local
                                 new XElement(main + "alignment", new XAttribute("horizontal", "center"), new XAttribute("vertical", "center"), new XAttribute("wrapText", 1)))),
                         new XElement(main + "cellStyles", new XAttribute("count", 1), new XElement(main + "cellStyle",
                             new XAttribute("name", "Normal"), new XAttribute("xfId", 0), new XAttribute("builtinId", 0)))).ToString());
-                    for (int i = 0; i < sheets.Length; i++) Put(zip, "xl/worksheets/sheet" + (i + 1) + ".xml", sheets[i].Xml);
+                    for (int i = 0; i < sheets.Length; i++) WordExport.Put(zip, "xl/worksheets/sheet" + (i + 1) + ".xml", sheets[i].Xml);
                 }
             });
         }
@@ -115,18 +115,13 @@ namespace ProductionControl.Local
                 new XAttribute("Type", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/" + type), new XAttribute("Target", target));
         }
 
-        static void Put(ZipArchive zip, string name, string content)
-        {
-            using (var writer = new StreamWriter(zip.CreateEntry(name, CompressionLevel.Optimal).Open())) writer.Write(content);
-        }
-
         /// <summary>
         /// An empty cell is left out of the row, so a missing column reads as "".
         /// </summary>
-        static string Cell(Dictionary<string, string> cells, string column)
+        internal static string Cell(Dictionary<string, string> cells, string column)
         {
             string value;
-            return cells.TryGetValue(column, out value) ? value : "";
+            return cells.TryGetValue(column, out value) && value != null ? value : "";
         }
     }
 }
