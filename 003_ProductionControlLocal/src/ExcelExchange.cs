@@ -50,7 +50,15 @@ namespace ProductionControl.Local
                     matches.Add((source, target));
                 }
             }
-            foreach (var match in matches) XlsxRowApply.Apply(match.Source, match.Target);
+            foreach (var match in matches)
+            {
+                string before = match.Target.ObjectId;
+                XlsxRowApply.Apply(match.Source, match.Target);
+                // A bare ObjectId would be set back from the headings by the next Sync, so a changed
+                // object goes through Assign. Null and "" both mean no object.
+                string after = string.IsNullOrEmpty(match.Target.ObjectId) ? null : match.Target.ObjectId;
+                if (after != (string.IsNullOrEmpty(before) ? null : before)) ObjectHeadings.Assign(act, match.Target, after);
+            }
             return matches.Count;
         }
 

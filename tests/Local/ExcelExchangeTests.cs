@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -52,11 +53,18 @@ namespace ProductionControl.Tests.Local
         }
 
         [Fact]
-        public void EditedWorkbookChangesOnlyTheEditedRowsTextAndDeadline()
+        public void EditedWorkbookChangesOnlyTheEditedRowsTextDeadlineAndObject()
         {
             using (var data = new DataFolder())
             {
                 var act = ActWithRows(data.Folder);
+                // A general row with no heading, then both rows under object A; B has no rows yet.
+                var general = Defaults.NewRow();
+                general.Description = "Нет знаков";
+                act.Rows.Insert(0, general);
+                act.InspectionObjects = new ObservableCollection<InspectionObject> { new InspectionObject { Id = "A", Name = "Цех" }, new InspectionObject { Id = "B", Name = "Склад" } };
+                ObjectHeadings.Insert(act, act.Rows[1].Id, "A");
+                ActRow a = act.Rows[1], b = act.Rows[2];
                 string path = Path.Combine(data.Folder, "нарушения.xlsx");
                 ExcelExchange.Export(act, path);
                 Edit(path, "xl/styles.xml", styles =>
@@ -66,14 +74,20 @@ namespace ProductionControl.Tests.Local
                 });
                 Edit(path, "xl/worksheets/sheet1.xml", sheet =>
                 {
-                    Cell(sheet, "C3").Descendants(S + "t").Single().Value = "Проход освобождён";
-                    Cell(sheet, "G3").ReplaceWith(new XElement(S + "c", new XAttribute("r", "G3"), new XAttribute("s", 2), new XElement(S + "v", "45292")));
+                    Cell(sheet, "C4").Descendants(S + "t").Single().Value = "Проход освобождён";
+                    Cell(sheet, "G4").ReplaceWith(new XElement(S + "c", new XAttribute("r", "G4"), new XAttribute("s", 2), new XElement(S + "v", "45292")));
+                    Cell(sheet, "K3").Descendants(S + "t").Single().Value = "B";
                 });
-                string first = Fields(act.Rows[0]), second = Fields(act.Rows[1]);
+                string first = Fields(a), second = Fields(b);
 
-                Assert.Equal(2, ExcelExchange.Import(act, path));
-                Assert.Equal(first, Fields(act.Rows[0]));
-                Assert.Equal(second.Replace("Загромождён проход", "Проход освобождён").Replace("в течение дня", "01.01.2024"), Fields(act.Rows[1]));
+                Assert.Equal(3, ExcelExchange.Import(act, path));
+                Assert.Equal(first, Fields(a));
+                Assert.Equal(second.Replace("Загромождён проход", "Проход освобождён").Replace("в течение дня", "01.01.2024"), Fields(b));
+                // ExcelActions.Import then marks the act, which renumbers.
+                RowOrder.Apply(act);
+                Assert.Equal(new[] { null, "B", "A" }, new[] { general, a, b }.Select(row => row.ObjectId));
+                // The general row comes back with "" for its null object and gets no heading.
+                Assert.Equal(2, act.ObjectHeadings.Count);
             }
         }
 
