@@ -68,7 +68,9 @@ namespace ProductionControl.Local {
             var choices = new WrapPanel { Margin = new Thickness(0d, 5d, 0d, 0d) };
             var objectHost = Part("RowObjectHost", new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0d, 0d, 12d, 0d), Visibility = Visibility.Collapsed });
             objectHost.Children.Add(new TextBlock { Text = "Объект:", Margin = new Thickness(0d, 0d, 6d, 0d), VerticalAlignment = VerticalAlignment.Center });
-            objectHost.Children.Add(Part("RowObjectEditor", new ComboBox { IsEditable = true, MinWidth = 240d, MaxDropDownHeight = 300d }));
+            // Without text search, typing only edits the text: a choice from the list commits, and Enter
+            // with text that matches no option opens the create form (RowObjectBinding).
+            objectHost.Children.Add(Part("RowObjectEditor", new ComboBox { IsEditable = true, IsTextSearchEnabled = false, MinWidth = 240d, MaxDropDownHeight = 300d }));
             objectHost.Children.Add(Part("CreateRowObject", new Button { Content = "＋", Width = 28d, Margin = new Thickness(4d, 0d, 0d, 0d), ToolTip = "Создать подразделение или объект" }));
             choices.Children.Add(objectHost);
             var riskHost = Part("RiskHost", new StackPanel { Orientation = Orientation.Horizontal });
