@@ -16,7 +16,7 @@ if(MessageBox.Show(ui.Window,
 // Selection is cleared because the removed unit is no longer in the tree.
 try{last=StructureService.RemoveBranch(ui.State,unit);ui.SelectedUnit=null;
 ui.Find<Button>("RestoreUnit").Visibility=Visibility.Visible;ui.NavFingerprint=null;
-UiChanges.Mark(ui);Navigation.Refresh(ui);Saving.Save(ui,false);
+UiChanges.Mark(ui);Navigation.Refresh(ui);if(ui.Current==null)Store.Save(ui.State);else Saving.Save(ui,false);
 }catch(Exception ex){ErrorLog.Write(ex,"StructureDelete");
 MessageBox.Show(ui.Window,ex.Message,"Не удалось удалить подразделение");}
 }
@@ -24,7 +24,7 @@ internal static void Restore(UiContext ui){
 // last is cleared only after Restore succeeds, so a failed restore can be tried again.
 if(last==null)return;try{last.Restore(ui.State);last=null;
 ui.Find<Button>("RestoreUnit").Visibility=Visibility.Collapsed;ui.NavFingerprint=null;
-UiChanges.Mark(ui);Navigation.Refresh(ui);Saving.Save(ui,false);
+UiChanges.Mark(ui);Navigation.Refresh(ui);if(ui.Current==null)Store.Save(ui.State);else Saving.Save(ui,false);
 }catch(Exception ex){ErrorLog.Write(ex,"StructureDelete");
 MessageBox.Show(ui.Window,ex.Message,"Не удалось восстановить подразделение");}
 }}}
