@@ -61,6 +61,15 @@ public class CloneAndModifyTests
         Assert.Equal(new[] { kept, added }, target);
         Assert.Equal("new", kept.Comment);
         Assert.Equal(new[] { dropped }, _photos.Removed);
+
+        // New photos have no Id yet: each is added once, and a repeat keeps them.
+        var source = new List<Photo> { kept, added, new Photo(), new Photo() };
+        target.Modify(source, new PhotoModifyService(), _photos);
+        target.Modify(source, new PhotoModifyService(), _photos);
+        Assert.Equal(source, target);
+        var fresh = new Photo();
+        target.Modify(new List<Photo> { kept, fresh }, new PhotoModifyService(), _photos);
+        Assert.Equal(new[] { kept, fresh }, target);
     }
 
     [Fact]
@@ -87,6 +96,8 @@ public class CloneAndModifyTests
         var doc = new ConfirmingDocument();
         new ConfirmingDocumentModifyService().Modify(doc, new ConfirmingDocument { Name = "n", Extension = "pdf", UniqueHashCode = 7 });
         Assert.Equal(("n", "pdf", 7), (doc.Name, doc.Extension, doc.UniqueHashCode));
+        doc.Modify<ConfirmingDocument, object>(new ConfirmingDocument { UniqueHashCode = 8 }, e => e.UniqueHashCode);
+        Assert.Equal(8, doc.UniqueHashCode);
 
         var unit = new OrganizationStructure();
         var worker = new Worker();

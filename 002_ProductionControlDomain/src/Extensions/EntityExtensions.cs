@@ -13,10 +13,11 @@ namespace ProductionControl.Domain.Extensions
 	public static class EntityExtensions
 	{
 		/// <summary>
-		/// Synchronises the target with the source by Id. Source items with a new Id are added as
-		/// the same instances. Items whose Id matches are updated only if a modify service is
-		/// given. Target items missing from the source are removed, and they are also removed from
-		/// the repository if one is given.
+		/// Synchronises the target with the source by Id; an item with the default Id is new and
+		/// matches only itself. Source items with a new Id are added as the same instances. Items
+		/// whose Id matches are updated only if a modify service is given. Target items missing
+		/// from the source are removed, and they are also removed from the repository if one is
+		/// given.
 		/// </summary>
 		public static void Modify<TEntity, TIdentity>(
 			this ICollection<TEntity> entitiesTarget,
@@ -38,7 +39,7 @@ namespace ProductionControl.Domain.Extensions
 				// The lambda gets a local copy because before C# 5 a foreach variable is shared by
 				// all iterations.
 				var eSourse1 = eSourse;
-				var e = entitiesTarget.FirstOrDefault(e1 => Equals(e1.Id, eSourse1.Id));
+				var e = entitiesTarget.FirstOrDefault(e1 => Equals(eSourse1.Id, default(TIdentity)) ? ReferenceEquals(e1, eSourse1) : Equals(e1.Id, eSourse1.Id));
 				if (e == null)
 					entitiesTarget.Add(eSourse);
 				else if (entityModifyService != null)
@@ -46,7 +47,7 @@ namespace ProductionControl.Domain.Extensions
 			}
 
 			entitiesTarget
-				.Where(eTarget => !entitiesSourse.Where(eSourse => Equals(eSourse.Id, eTarget.Id)).Any())
+				.Where(eTarget => !entitiesSourse.Where(eSourse => Equals(eTarget.Id, default(TIdentity)) ? ReferenceEquals(eSourse, eTarget) : Equals(eSourse.Id, eTarget.Id)).Any())
 				.ToList()
 				.ForEach(e =>
 			{

@@ -10,7 +10,8 @@ namespace ProductionControl.Domain.Extensions
 	{
 		/// <summary>
 		/// Turns e =&gt; e.Name into (e, value) =&gt; e.Name = value and reuses the getter's
-		/// parameter. Returns null when the body is not a member access.
+		/// parameter; the value is converted back to the member's type. Returns null when the body
+		/// is not a member access.
 		/// </summary>
 		public static Expression<Action<TObject, TValue>> CreateAssignExpression<TObject, TValue>(
 			this Expression<Func<TObject, TValue>> sourceExpression)
@@ -20,7 +21,7 @@ namespace ProductionControl.Domain.Extensions
 				return null;
 			var valueParameter = Expression.Parameter(typeof(TValue), "value");
 			var expression = Expression.Lambda<Action<TObject, TValue>>(
-				Expression.Assign(memberExpression, valueParameter),
+				Expression.Assign(memberExpression, Expression.Convert(valueParameter, memberExpression.Type)),
 				sourceExpression.Parameters[0], valueParameter);
 			return expression;
 		}
@@ -36,7 +37,7 @@ namespace ProductionControl.Domain.Extensions
 			if (memberExpression == null)
 				return null;
 			var valueParameter = Expression.Parameter(typeof(TObject), "value");
-			var expression = Expression.Lambda<Action<TObject>>(Expression.Assign(memberExpression, valueParameter), valueParameter);
+			var expression = Expression.Lambda<Action<TObject>>(Expression.Assign(memberExpression, Expression.Convert(valueParameter, memberExpression.Type)), valueParameter);
 			return expression;
 		}
 
