@@ -19,14 +19,15 @@ namespace ProductionControl.Local
         {
             var tree = ui.Find<TreeView>("InspectionTree");
             string query = ui.Find<TextBox>("InspectionSearch").Text.Trim();
-            // The fingerprint covers the query, the open act and every act field shown in a leaf.
-            // When it matches the last build, the tree is left as it is, so repeat calls keep its
-            // scroll position and selection.
+            // The fingerprint covers the query, the open act and every act field and object name
+            // shown in a leaf. When it matches the last build, the tree is left as it is, so
+            // repeat calls keep its scroll position and selection.
             string fingerprint = query + "\n" + (ui.Current == null ? "" : ui.Current.Id) + "\n" +
                 string.Join("\n", System.Linq.Enumerable.Select(ui.State.Acts, act => string.Join("|",
                     act.Id, act.Title, act.Number, act.Date, act.BeginDate, act.EndDate,
                     InspectionKind.Display(act), act.InspectionDirections,
-                    act.Organization, act.Division, act.Site)));
+                    act.Organization, act.Division, act.Site,
+                    act.InspectionObjects == null ? "" : string.Join(";", act.InspectionObjects.Select(o => o.Name)))));
             if (fingerprint == ui.InspectionFingerprint) return;
             // Expand state is keyed by the string Tag of year and month nodes. Leaves carry an Act
             // as Tag, so the `is string` filter skips them.

@@ -11,8 +11,8 @@ namespace ProductionControl.Local
         public static void Add(UiContext ui, CatalogEntry entry)
         {
             var row = Defaults.NewRow();
-            // A new row inherits the object of the last row. In an empty act it starts with a null
-            // object.
+            // A new row inherits the object of the last row, or of the heading it goes under. In
+            // an empty act with no heading it starts with a null object.
             row.ObjectId = ui.Current.Rows.Count == 0 ? null : ui.Current.Rows[ui.Current.Rows.Count - 1].ObjectId;
             if (entry != null)
             {
@@ -33,6 +33,7 @@ namespace ProductionControl.Local
             int insertion = ui.Current.Rows.Count;
             if (heading != null)
             {
+                row.ObjectId = heading.ObjectId;
                 var objectRows = ui.Current.Rows.Where(item => item.ObjectId == heading.ObjectId).ToList();
                 // The row goes directly after the last row of that object.
                 if (objectRows.Count > 0)
