@@ -34,12 +34,13 @@ namespace ProductionControl.Domain.Extensions
 				return;
 			}
 
+			Func<TEntity, TEntity, bool> sameEntity = (e1, e2) => Equals(e1.Id, default(TIdentity)) ? ReferenceEquals(e1, e2) : Equals(e1.Id, e2.Id);
 			foreach (var eSourse in entitiesSourse)
 			{
 				// The lambda gets a local copy because before C# 5 a foreach variable is shared by
 				// all iterations.
 				var eSourse1 = eSourse;
-				var e = entitiesTarget.FirstOrDefault(e1 => Equals(eSourse1.Id, default(TIdentity)) ? ReferenceEquals(e1, eSourse1) : Equals(e1.Id, eSourse1.Id));
+				var e = entitiesTarget.FirstOrDefault(e1 => sameEntity(eSourse1, e1));
 				if (e == null)
 					entitiesTarget.Add(eSourse);
 				else if (entityModifyService != null)
@@ -47,7 +48,7 @@ namespace ProductionControl.Domain.Extensions
 			}
 
 			entitiesTarget
-				.Where(eTarget => !entitiesSourse.Where(eSourse => Equals(eTarget.Id, default(TIdentity)) ? ReferenceEquals(eSourse, eTarget) : Equals(eSourse.Id, eTarget.Id)).Any())
+				.Where(eTarget => !entitiesSourse.Where(eSourse => sameEntity(eTarget, eSourse)).Any())
 				.ToList()
 				.ForEach(e =>
 			{
