@@ -37,10 +37,7 @@ namespace ProductionControl.Domain.Extensions
 			Func<TEntity, TEntity, bool> sameEntity = (e1, e2) => Equals(e1.Id, default(TIdentity)) ? ReferenceEquals(e1, e2) : Equals(e1.Id, e2.Id);
 			foreach (var eSourse in entitiesSourse)
 			{
-				// The lambda gets a local copy because before C# 5 a foreach variable is shared by
-				// all iterations.
-				var eSourse1 = eSourse;
-				var e = entitiesTarget.FirstOrDefault(e1 => sameEntity(eSourse1, e1));
+				var e = entitiesTarget.FirstOrDefault(e1 => sameEntity(eSourse, e1));
 				if (e == null)
 					entitiesTarget.Add(eSourse);
 				else if (entityModifyService != null)

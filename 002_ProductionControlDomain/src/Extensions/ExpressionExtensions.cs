@@ -20,10 +20,9 @@ namespace ProductionControl.Domain.Extensions
 			if (memberExpression == null)
 				return null;
 			var valueParameter = Expression.Parameter(typeof(TValue), "value");
-			var expression = Expression.Lambda<Action<TObject, TValue>>(
+			return Expression.Lambda<Action<TObject, TValue>>(
 				Expression.Assign(memberExpression, Expression.Convert(valueParameter, memberExpression.Type)),
 				sourceExpression.Parameters[0], valueParameter);
-			return expression;
 		}
 
 
@@ -37,8 +36,7 @@ namespace ProductionControl.Domain.Extensions
 			if (memberExpression == null)
 				return null;
 			var valueParameter = Expression.Parameter(typeof(TObject), "value");
-			var expression = Expression.Lambda<Action<TObject>>(Expression.Assign(memberExpression, Expression.Convert(valueParameter, memberExpression.Type)), valueParameter);
-			return expression;
+			return Expression.Lambda<Action<TObject>>(Expression.Assign(memberExpression, Expression.Convert(valueParameter, memberExpression.Type)), valueParameter);
 		}
 
 		private static MemberExpression ExtractMemberExpression(this Expression expression)

@@ -13,8 +13,7 @@ namespace ProductionControl.Domain.Entities.MethodologicalMaterials.RevisionObje
         public int Compare(string firstString, string secondString)
         {
             var pairs = firstString.Split('.').Zip(secondString.Split('.'), CompareNumbers);
-            var result = pairs.FirstOrDefault(r => r != 0);
-            return result;
+            return pairs.FirstOrDefault(r => r != 0);
         }
 
         private static int CompareNumbers(string x, string y)

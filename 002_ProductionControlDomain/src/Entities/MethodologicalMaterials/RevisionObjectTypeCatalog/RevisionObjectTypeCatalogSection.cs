@@ -14,8 +14,7 @@ namespace ProductionControl.Domain.Entities.MethodologicalMaterials.RevisionObje
         /// </summary>
         public override IEnumerable<EntityBase<int>> ToListThisAndAllChild()
         {
-            var even = new Collection<EntityBase<int>> { this };
-            return even.Union(
+            return new Collection<EntityBase<int>> { this }.Union(
                 Children
                     .OrderBy(e => e.Number, new NumberComparer())
                     .SelectMany(e => e.ToListThisAndAllChild())
