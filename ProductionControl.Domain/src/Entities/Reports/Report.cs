@@ -114,13 +114,13 @@ namespace ProductionControl.Domain.Entities.Reports
         {
             if (Values == null)
             {
-                return new DateTime?();
+                return null;
             }
 
             var reportValue = Values.FirstOrDefault(v => v.Parameter != null && v.Parameter.Name == parameterName && v.Report.Id == Id);
             if (reportValue == null)
             {
-                return new DateTime?();
+                return null;
             }
             try
             {
@@ -128,7 +128,7 @@ namespace ProductionControl.Domain.Entities.Reports
             }
             catch (Exception)
             {
-                return new DateTime?();
+                return null;
             }
         }
 
