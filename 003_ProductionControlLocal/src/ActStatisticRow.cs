@@ -33,23 +33,23 @@ namespace ProductionControl.Local
             var riskEnabled = act == null || act.RiskEnabled;
             var groups = new List<ActViolationGroup>();
             // Keys are compared ordinally, so keys that differ only in case form separate groups.
-            foreach (var byText in source.GroupBy(item => RowRepeatIdentity.Key(item.Source), StringComparer.Ordinal))
+            foreach (var repeatGroup in source.GroupBy(item => RowRepeatIdentity.Key(item.Source), StringComparer.Ordinal))
             {
-                var first = byText.First();
+                var first = repeatGroup.First();
                 // For catalog keys, the label comes from the first row that has catalog text,
                 // falling back to the first row.
-                if (byText.Key.StartsWith("catalog:", StringComparison.Ordinal))
-                    first = byText.FirstOrDefault(item => !string.IsNullOrWhiteSpace(item.Source.CatalogText)) ?? first;
+                if (repeatGroup.Key.StartsWith("catalog:", StringComparison.Ordinal))
+                    first = repeatGroup.FirstOrDefault(item => !string.IsNullOrWhiteSpace(item.Source.CatalogText)) ?? first;
                 groups.Add(
                     new ActViolationGroup
                     {
-                        Key = byText.Key,
+                        Key = repeatGroup.Key,
                         Label = RowRepeatIdentity.Label(first.Source),
-                        Direction = string.Join(", ", byText.Select(item => item.Result.Direction.Trim())
+                        Direction = string.Join(", ", repeatGroup.Select(item => item.Result.Direction.Trim())
                             .Where(value => value.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase)),
-                        Count = byText.Count(),
-                        RowNumbers = byText.Select(item => item.Result.Number).ToList(),
-                        ObjectNames = byText.Select(item => item.Result.ObjectName.Trim())
+                        Count = repeatGroup.Count(),
+                        RowNumbers = repeatGroup.Select(item => item.Result.Number).ToList(),
+                        ObjectNames = repeatGroup.Select(item => item.Result.ObjectName.Trim())
                             .Where(value => value.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase).ToList()
                     });
             }

@@ -31,10 +31,10 @@ namespace ProductionControl.Local
 
     internal static string Execute(AppState state)
     {
-      var locked = Files();
+      var files = Files();
       // Opening each file exclusively and closing it at once checks that none is in use before
       // anything changes. An IOException here aborts before anything is copied or deleted.
-      foreach (string path in locked) using (var stream = File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+      foreach (string path in files) using (var stream = File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
       string root = AppDomain.CurrentDomain.BaseDirectory;
       string backups = Path.Combine(root, "Резервные копии");
       // Six characters of a new GUID keep folder names distinct for resets in the same second.
@@ -45,7 +45,7 @@ namespace ProductionControl.Local
       // The state files are copied for the backup but never deleted. The saves below overwrite
       // them.
       var stateFiles = new[] { Path.Combine(Paths.Root, "state.json"), Path.Combine(Paths.Root, "state.json.bak") }.Where(File.Exists);
-      var backupSources = locked.Concat(stateFiles).ToList();
+      var backupSources = files.Concat(stateFiles).ToList();
       var copies = new Dictionary<string, string>();
       int index = 0;
       foreach (string path in backupSources)
@@ -72,7 +72,7 @@ namespace ProductionControl.Local
         Store.Save(state);
         // Files are deleted only after the empty state is saved. If a deletion fails, the catch
         // restores the missing files from the copies.
-        foreach (string path in locked) File.Delete(path);
+        foreach (string path in files) File.Delete(path);
         return folder;
       }
       catch

@@ -51,12 +51,12 @@ namespace ProductionControl.Local {
             var rows = snapshot.Rows ?? snapshot.Groups.SelectMany(group => group.RowNumbers.Select(number => new ActStatisticRow { Number = number, Description = group.Label, Direction = group.Direction })).ToList();
             // Sorting by Number before grouping puts directions, and the findings in each, in
             // order of their lowest row number.
-            foreach (var directions in rows.OrderBy(row => row.Number).GroupBy(FindingDirection.For)) {
+            foreach (var direction in rows.OrderBy(row => row.Number).GroupBy(FindingDirection.For)) {
                 // Descriptions that normalize alike collapse to the first wording. Trailing '.'
                 // and ';' are trimmed so the join below adds exactly one separator and one final
                 // period.
-                var findings = directions.GroupBy(row => ActTextNormalization.Normalize(row.Description)).Select(group => group.First().Description.Trim().TrimEnd('.', ';'));
-                result.Conclusions.Add(GeneratedText.Create("direction:" + directions.Key, directions.Key, string.Join(";" + System.Environment.NewLine, findings) + "."));
+                var findings = direction.GroupBy(row => ActTextNormalization.Normalize(row.Description)).Select(group => group.First().Description.Trim().TrimEnd('.', ';'));
+                result.Conclusions.Add(GeneratedText.Create("direction:" + direction.Key, direction.Key, string.Join(";" + System.Environment.NewLine, findings) + "."));
             }
         }
     }

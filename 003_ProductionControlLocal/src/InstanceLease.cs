@@ -9,11 +9,11 @@ using Microsoft.Win32;
 
 namespace ProductionControl.Local {
 	internal sealed class InstanceLease : IDisposable {
-		internal System.Threading.Mutex Global,Folder;
+		internal System.Threading.Mutex User,Folder;
 		/// <summary>
 		/// ReleaseMutex must run on the thread that acquired each mutex. Nulling the fields makes a
 		/// second Dispose do nothing.
 		/// </summary>
-		public void Dispose(){if(Folder!=null){Folder.ReleaseMutex();Folder.Dispose();Folder=null;}if(Global!=null){Global.ReleaseMutex();Global.Dispose();Global=null;}}
+		public void Dispose(){if(Folder!=null){Folder.ReleaseMutex();Folder.Dispose();Folder=null;}if(User!=null){User.ReleaseMutex();User.Dispose();User=null;}}
 	}
 }

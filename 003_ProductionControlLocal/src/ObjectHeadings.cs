@@ -236,7 +236,7 @@ public static class ObjectHeadings
     public static void Sync(Act act)
     {
         Migrate(act);
-        string? object_id = null;
+        string? objectId = null;
         var headingsByRow = act.ObjectHeadings
             .Where(h => h.BeforeRowId != null)
             .ToLookup(h => h.BeforeRowId!);
@@ -246,9 +246,9 @@ public static class ObjectHeadings
         {
             foreach (ObjectHeading heading in headingsByRow[row.Id])
             {
-                object_id = heading.ObjectId;
+                objectId = heading.ObjectId;
             }
-            row.ObjectId = object_id;
+            row.ObjectId = objectId;
         }
     }
 }

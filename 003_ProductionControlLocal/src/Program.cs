@@ -56,19 +56,19 @@ namespace ProductionControl.Local {
         /// Per-user key in the session-local namespace, so another Windows user or another session
         /// gets its own mutex and event.
         /// </summary>
-        internal static readonly string GlobalKey =
+        internal static readonly string UserKey =
             @"Local\Aktarium-" + System.Security.Principal.WindowsIdentity.GetCurrent().User.Value;
         /// <summary>
         /// Auto-reset, so each Set wakes the waiting callback once.
         /// </summary>
         internal static readonly System.Threading.EventWaitHandle Activation =
             new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.AutoReset,
-                GlobalKey + "-Activate");
+                UserKey + "-Activate");
         public static IDisposable Acquire() {
             bool created;
             // The mutex is owned only if this call created it. When created is false the handle is
             // not owned and must not be released.
-            System.Threading.Mutex global = new System.Threading.Mutex(true, GlobalKey, out created);
+            System.Threading.Mutex user = new System.Threading.Mutex(true, UserKey, out created);
             if (created) {
                 // Second lock keyed by the program folder. It can already exist while the per-user
                 // lock did not, meaning some process holds the folder lock without the per-user
@@ -76,19 +76,19 @@ namespace ProductionControl.Local {
                 System.Threading.Mutex folder = new System.Threading.Mutex(true,
                     Key(AppDomain.CurrentDomain.BaseDirectory), out created);
                 if (created)
-                    return new InstanceLease { Global = global, Folder = folder };
+                    return new InstanceLease { User = user, Folder = folder };
                 folder.Dispose();
                 // Gives back the per-user lock so a later start can take it once the folder lock
                 // is free.
-                global.ReleaseMutex();
-                global.Dispose();
+                user.ReleaseMutex();
+                user.Dispose();
                 MessageBox.Show("В этой папке уже открыта предыдущая версия Актариума. Закройте её с сохранением и повторите запуск.",
                     "Актариум");
                 return null;
             }
             // Another copy runs for this user. It is allowed to take the foreground, then its
             // SingleInstanceFocus callback is woken.
-            global.Dispose();
+            user.Dispose();
             InstanceForeground.Grant();
             Activation.Set();
             return null;

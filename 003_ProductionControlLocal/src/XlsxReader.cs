@@ -53,19 +53,19 @@ namespace ProductionControl.Local
             // and Uri collapses dot segments: "worksheets/sheet1.xml" becomes
             // "xl/worksheets/sheet1.xml", and "../xl/worksheets/a.xml" becomes
             // "xl/worksheets/a.xml".
-            string sharedStringsName = target.StartsWith("/")
+            string worksheetPath = target.StartsWith("/")
                 ? target.TrimStart('/')
                 : new Uri(new Uri("http://local/xl/"), target)
                     .AbsolutePath.TrimStart('/');
             // The check runs after ".." is resolved, so a target cannot climb out of
             // xl/worksheets/.
-            if (!sharedStringsName.StartsWith(
+            if (!worksheetPath.StartsWith(
                 "xl/worksheets/",
                 StringComparison.OrdinalIgnoreCase))
             {
                 throw new InvalidDataException("Недопустимый путь листа в XLSX.");
             }
-            XDocument worksheet = XlsxXml.Load(zip, sharedStringsName);
+            XDocument worksheet = XlsxXml.Load(zip, worksheetPath);
             List<string> strings = new List<string>();
             // The shared string part is optional. Without it the list stays empty, and any "s"
             // cell then fails the index check in CellValue.
