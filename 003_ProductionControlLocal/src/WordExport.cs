@@ -1,5 +1,5 @@
 using System; using System.Collections.Generic; using System.IO; using System.IO.Compression; using System.Linq; using System.Xml.Linq; namespace ProductionControl.Local {
- public static class WordExport { internal static readonly XNamespace W=(XNamespace)"http://schemas.openxmlformats.org/wordprocessingml/2006/main", R=(XNamespace)"http://schemas.openxmlformats.org/officeDocument/2006/relationships", WP=(XNamespace)"http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing", A=(XNamespace)"http://schemas.openxmlformats.org/drawingml/2006/main", PIC=(XNamespace)"http://schemas.openxmlformats.org/drawingml/2006/picture";
+ public static class WordExport { internal static readonly XNamespace W="http://schemas.openxmlformats.org/wordprocessingml/2006/main", R="http://schemas.openxmlformats.org/officeDocument/2006/relationships", WP="http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing", A="http://schemas.openxmlformats.org/drawingml/2006/main", PIC="http://schemas.openxmlformats.org/drawingml/2006/picture";
  static XElement BuildApprovals(Act act,bool template){
   // The template always builds both columns with placeholders. Otherwise a column is built only
   // when its Show flag is set.
@@ -117,7 +117,7 @@ WordTable.Cell(6038,group.Select(item=>P(WordFindingText.Display(item))
             // sets 60 twips.
             foreach(var side in new[]{"top","bottom"})table.Element(W+"tblPr").Element(W+"tblCellMar").Element(W+side).SetAttributeValue(W+"w",60);
             AddHeaderField(table,"Организация",act.Organization,template);AddHeaderField(table,"Подразделение",act.Division,template);
-            var objects=act.InspectionObjects==null?new List<string>():act.InspectionObjects.Where(o=>o!=null).Select(o=>string.Join("; ",new[]{o.Name,o.Division,string.IsNullOrWhiteSpace(o.Responsible)?null:"Ответственный: "+o.Responsible}.Where(value=>!string.IsNullOrWhiteSpace(value)))).Where(value=>value.Length>0).ToList();AddHeaderField(table,"Проверяемые объекты",objects.Count>0?string.Join("\n",objects):act.Site,template);var kind=InspectionKind.Display(act);AddHeaderField(table,"Вид проверки",kind,template);AddHeaderField(table,"Проверяемые вопросы",act.InspectionDirections,template);AddHeaderField(table,"Цель проверки",act.Purpose,template);AddHeaderField(table,"Основание проверки",act.Basis,template);
+            var objects=act.InspectionObjects==null?new List<string>():act.InspectionObjects.Where(o=>o!=null).Select(o=>string.Join("; ",new[]{o.Name,o.Division,string.IsNullOrWhiteSpace(o.Responsible)?null:"Ответственный: "+o.Responsible}.Where(value=>!string.IsNullOrWhiteSpace(value)))).Where(value=>value.Length>0).ToList();AddHeaderField(table,"Проверяемые объекты",objects.Count>0?string.Join("\n",objects):act.Site,template);AddHeaderField(table,"Вид проверки",InspectionKind.Display(act),template);AddHeaderField(table,"Проверяемые вопросы",act.InspectionDirections,template);AddHeaderField(table,"Цель проверки",act.Purpose,template);AddHeaderField(table,"Основание проверки",act.Basis,template);
             var period=string.Join(" — ",new[]{act.BeginDate,act.EndDate}.Where(value=>!string.IsNullOrWhiteSpace(value)));AddHeaderField(table,"Период проверки",period,template);AddHeaderField(table,"Ответственные за проверку",act.InspectionResponsible,template);
             var commissions=act.Commissions==null?new List<string>():act.Commissions.Where(group=>group!=null&&!string.IsNullOrWhiteSpace(group.Members)).Select(group=>(string.IsNullOrWhiteSpace(group.Name)?"":group.Name+"\n")+group.Members).ToList();
             // This follows the same rule: Commissioners only when Commissions is null, else an
@@ -147,7 +147,7 @@ WordTable.Cell(6038,group.Select(item=>P(WordFindingText.Display(item))
         /// Drawing. The "rIdImage" prefix keeps them apart from rIdStyles. The jpeg Default content
         /// type covers every media entry written below.
         /// </summary>
-        static void WritePackage(ZipArchive zip,XDocument document,List<WordMedia> media){XNamespace ct=(XNamespace)"http://schemas.openxmlformats.org/package/2006/content-types",rels=(XNamespace)"http://schemas.openxmlformats.org/package/2006/relationships";Put(zip,"[Content_Types].xml",new XDocument(new XElement(ct+"Types",new XElement(ct+"Default",new XAttribute("Extension","rels"),new XAttribute("ContentType","application/vnd.openxmlformats-package.relationships+xml")),new XElement(ct+"Default",new XAttribute("Extension","xml"),new XAttribute("ContentType","application/xml")),new XElement(ct+"Default",new XAttribute("Extension","jpeg"),new XAttribute("ContentType","image/jpeg")),new XElement(ct+"Override",new XAttribute("PartName","/word/document.xml"),new XAttribute("ContentType","application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml")),new XElement(ct+"Override",new XAttribute("PartName","/word/styles.xml"),new XAttribute("ContentType","application/vnd.openxmlformats-officedocument.wordprocessingml.styles+xml")))).ToString());Put(zip,"_rels/.rels",new XDocument(new XElement(rels+"Relationships",new XElement(rels+"Relationship",new XAttribute("Id","rId1"),new XAttribute("Type","http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument"),new XAttribute("Target","word/document.xml")))).ToString());var relationship=new XElement(rels+"Relationships",new XElement(rels+"Relationship",new XAttribute("Id","rIdStyles"),new XAttribute("Type","http://schemas.openxmlformats.org/officeDocument/2006/relationships/styles"),new XAttribute("Target","styles.xml")));foreach(var image in media)relationship.Add(new XElement(rels+"Relationship",new XAttribute("Id",image.Id),new XAttribute("Type","http://schemas.openxmlformats.org/officeDocument/2006/relationships/image"),new XAttribute("Target","media/image"+image.Number+".jpeg")));
+        static void WritePackage(ZipArchive zip,XDocument document,List<WordMedia> media){XNamespace ct="http://schemas.openxmlformats.org/package/2006/content-types",rels="http://schemas.openxmlformats.org/package/2006/relationships";Put(zip,"[Content_Types].xml",new XDocument(new XElement(ct+"Types",new XElement(ct+"Default",new XAttribute("Extension","rels"),new XAttribute("ContentType","application/vnd.openxmlformats-package.relationships+xml")),new XElement(ct+"Default",new XAttribute("Extension","xml"),new XAttribute("ContentType","application/xml")),new XElement(ct+"Default",new XAttribute("Extension","jpeg"),new XAttribute("ContentType","image/jpeg")),new XElement(ct+"Override",new XAttribute("PartName","/word/document.xml"),new XAttribute("ContentType","application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml")),new XElement(ct+"Override",new XAttribute("PartName","/word/styles.xml"),new XAttribute("ContentType","application/vnd.openxmlformats-officedocument.wordprocessingml.styles+xml")))).ToString());Put(zip,"_rels/.rels",new XDocument(new XElement(rels+"Relationships",new XElement(rels+"Relationship",new XAttribute("Id","rId1"),new XAttribute("Type","http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument"),new XAttribute("Target","word/document.xml")))).ToString());var relationship=new XElement(rels+"Relationships",new XElement(rels+"Relationship",new XAttribute("Id","rIdStyles"),new XAttribute("Type","http://schemas.openxmlformats.org/officeDocument/2006/relationships/styles"),new XAttribute("Target","styles.xml")));foreach(var image in media)relationship.Add(new XElement(rels+"Relationship",new XAttribute("Id",image.Id),new XAttribute("Type","http://schemas.openxmlformats.org/officeDocument/2006/relationships/image"),new XAttribute("Target","media/image"+image.Number+".jpeg")));
             Put(zip,"word/_rels/document.xml.rels",new XDocument(relationship).ToString());Put(zip,"word/document.xml",document.ToString());Put(zip,"word/styles.xml",new XDocument(new XElement(W+"styles",new XAttribute(XNamespace.Xmlns+"w",W),new XElement(W+"style",new XAttribute(W+"type","paragraph"),new XAttribute(W+"default","1"),new XAttribute(W+"styleId","Normal"),new XElement(W+"name",new XAttribute(W+"val","Normal")),new XElement(W+"rPr",new XElement(W+"color",new XAttribute(W+"val","000000")))),new XElement(W+"style",new XAttribute(W+"type","paragraph"),new XAttribute(W+"styleId","Title"),new XElement(W+"name",new XAttribute(W+"val","Title")),new XElement(W+"basedOn",new XAttribute(W+"val","Normal")),new XElement(W+"rPr",new XElement(W+"b"),new XElement(W+"color",new XAttribute(W+"val","000000")),new XElement(W+"sz",new XAttribute(W+"val",32)))))).ToString());foreach(var image in media){using(var stream=zip.CreateEntry("word/media/image"+image.Number+".jpeg",CompressionLevel.Optimal).Open())stream.Write(image.Bytes,0,image.Bytes.Length);}
         }
         internal static void Put(ZipArchive zip,string name,string content){using(var writer=new StreamWriter(zip.CreateEntry(name,CompressionLevel.Optimal).Open()))writer.Write(content);}
@@ -164,7 +164,7 @@ WordTable.Cell(6038,group.Select(item=>P(WordFindingText.Display(item))
         /// because a table cell must end in a paragraph. With an odd photo count, the last grid row
         /// gets an empty paragraph in its second cell.
         /// </summary>
-        static List<XElement> PhotoCell(ActRow row,List<WordMedia> media,int number,int width){
+        static List<XElement> PhotoCell(ActRow row,List<WordMedia> media,int rowNumber,int width){
             var photos=(row.Photos??new System.Collections.ObjectModel.ObservableCollection<PhotoEntry>()).Where(p=>p!=null).ToList();
             var result=new List<XElement>();
             if(photos.Count>1&&width>=6000){
@@ -172,11 +172,11 @@ WordTable.Cell(6038,group.Select(item=>P(WordFindingText.Display(item))
                 for(var i=0;i<photos.Count;i+=2){
                     var cells=new List<XElement>();
                     for(var column=i;column<i+2;column++)
-                        cells.Add(WordTable.Cell(width/2,column<photos.Count?ImageBlock(photos[column],media,number,width/2-180):new List<XElement>{P("")},tall:1));
+                        cells.Add(WordTable.Cell(width/2,column<photos.Count?ImageBlock(photos[column],media,rowNumber,width/2-180):new List<XElement>{P("")},tall:1));
                     table.Add(new XElement(W+"tr",cells));
                 }
                 result.Add(table);
-            } else foreach(var photo in photos)result.AddRange(ImageBlock(photo,media,number,width));
+            } else foreach(var photo in photos)result.AddRange(ImageBlock(photo,media,rowNumber,width));
             result.Add(P("",size:2));
             return result;}
         /// <summary>
@@ -187,7 +187,7 @@ WordTable.Cell(6038,group.Select(item=>P(WordFindingText.Display(item))
         /// missing file adds nothing, so numbers stay consecutive and match the media file names
         /// and relationship ids.
         /// </summary>
-        static List<XElement> ImageBlock(PhotoEntry photo,List<WordMedia> media,int number,int width){var image=PrepareMedia(photo,media.Count+1,number);if(image==null)return new List<XElement>{P("Фото недоступно",false,size:20)};var widthLimit=width-360;var factor=Math.Min(1.0,Math.Min(Math.Max(360,widthLimit)*635.0/image.Width,1800000.0/image.Height));image.Width=(long)(image.Width*factor);image.Height=(long)(image.Height*factor);media.Add(image);var drawing=Drawing(image);return new List<XElement>{drawing};}     
+        static List<XElement> ImageBlock(PhotoEntry photo,List<WordMedia> media,int rowNumber,int width){var image=PrepareMedia(photo,media.Count+1,rowNumber);if(image==null)return new List<XElement>{P("Фото недоступно",false,size:20)};var widthLimit=width-360;var factor=Math.Min(1.0,Math.Min(Math.Max(360,widthLimit)*635.0/image.Width,1800000.0/image.Height));image.Width=(long)(image.Width*factor);image.Height=(long)(image.Height*factor);media.Add(image);return new List<XElement>{Drawing(image)};}     
         static void AddProposals(Act act,List<XElement> body,bool template){
             var items=(act.ProposalItems??new System.Collections.ObjectModel.ObservableCollection<ActTextItem>()).Where(item=>item!=null&&!string.IsNullOrWhiteSpace(item.Text)).ToList();
             body.Add(P("3. ПРЕДЛОЖЕНИЯ ПО ИТОГАМ ПРОВЕРКИ",true,"center",keepNext:true));
@@ -216,17 +216,17 @@ WordTable.Cell(6038,group.Select(item=>P(WordFindingText.Display(item))
         /// hard-code the norm, photo and risk widths, so they assume all three columns are on.
         /// </summary>
         static XElement BuildViolationTable(Act act,List<ActRow> rows,List<WordMedia> media,bool template,bool wide){var norms=true;var photos=true;var risk=true;var photoWidth=3500;var tableWidth=wide?15138:9638;var widths=new List<int>{600,tableWidth-600-(norms?3000:0)-(photos?photoWidth:0)-(risk?2000:0)};var headers=new List<string>{"№","Описание нарушения"};if(norms){widths.Add(3000);headers.Add("Нормативное основание");}if(photos){widths.Add(photoWidth);headers.Add("Фотографии");}if(risk){widths.Add(2000);headers.Add("Уровень риска");}var t=WordTable.Create(widths.ToArray(),header:true);t.Add(new XElement(W+"tr",new XElement(W+"trPr",new XElement(W+"tblHeader")),headers.Select((label,index)=>WordTable.Cell(widths[index],P(label,true,"center",22),"E7E6E6"))));if(template||rows.Count==0&&ObjectHeadings.At(act,null).Count==0&&!act.ObjectHeadings.Any()){t.Add(new XElement(W+"tr",WordTable.Cell(tableWidth,P("",true,"center",22,true),"F2F2F2",widths.Count)));for(var i=1;i<=3;i++)t.Add(new XElement(W+"tr",new XElement(W+"trPr",new XElement(W+"trHeight",new XAttribute(W+"val",900),new XAttribute(W+"hRule","atLeast"))),WordTable.Cell(widths[0],P("",false,"center",22),tall:1),WordTable.Cell(widths[1],P(""),tall:1),WordTable.Cell(3000,P(""),tall:1),WordTable.Cell(photoWidth,P(""),tall:1),WordTable.Cell(2000,P(""),tall:1)));return t;}
-            var nn=0;
+            var rowNumber=0;
           // All of act.Rows is walked so object headings tied to filtered-out rows still appear.
-          // nn counts only exported rows, so numbering has no gaps.
+          // rowNumber counts only exported rows, so numbering has no gaps.
           foreach(var row in act.Rows){
               foreach(var heading in ObjectHeadings.At(act,row.Id))t.Add(new XElement(W+"tr",WordTable.Cell(tableWidth,P(ObjectHeadings.Caption(act,heading),true,"left",keepNext:true),"EDF5F1",widths.Count)));
-              if(!rows.Contains(row))continue;nn++;var cells=new List<XElement>{WordTable.Cell(widths[0],P(nn.ToString(),false,"center",22),tall:1),WordTable.Cell(widths[1],WordRowContent.Description(row,act.RiskEnabled),tall:1)};
+              if(!rows.Contains(row))continue;rowNumber++;var cells=new List<XElement>{WordTable.Cell(widths[0],P(rowNumber.ToString(),false,"center",22),tall:1),WordTable.Cell(widths[1],WordRowContent.Description(row,act.RiskEnabled),tall:1)};
             if(norms)cells.Add(WordTable.Cell(3000,P(row.Norm??"",size:22),tall:1));
             // This covers only the number, description and norm cells. RiskCell sets its own
             // alignment, and the photo cell keeps the default from WordTable.Cell.
             foreach(var cell in cells)cell.Element(W+"tcPr").Element(W+"vAlign").SetAttributeValue(W+"val","top");
-            if(photos)cells.Add(WordTable.Cell(photoWidth,PhotoCell(row,media,nn,photoWidth-200),tall:1));
+            if(photos)cells.Add(WordTable.Cell(photoWidth,PhotoCell(row,media,rowNumber,photoWidth-200),tall:1));
             if(risk)cells.Add(RiskCell(act.RiskEnabled?row.RiskLevel:""));
             var rowText=string.Join("\n",new[]{row.Description,row.Norm});
             var lines=rowText.Count(c=>c=='\n');
