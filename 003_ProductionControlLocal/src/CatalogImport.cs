@@ -305,7 +305,7 @@ namespace ProductionControl.Local
         {
             // The revision written here is the fingerprint from CatalogRevision.Of, to be compared
             // later with the current catalogue.
-            XNamespace M = "http://schemas.openxmlformats.org/spreadsheetml/2006/main"; var rows = new[] { new[] { "Type", "AktariumCatalog" }, new[] { "Version", "1" }, new[] { "Revision", revision } };
+            var rows = new[] { new[] { "Type", "AktariumCatalog" }, new[] { "Version", "1" }, new[] { "Revision", revision } };
             return new XDocument(new XElement(M + "worksheet", new XElement(M + "sheetData", rows.Select((pair, index) => new XElement(M + "row", new XAttribute("r", index + 1), XlsxCell.Text(M, "A" + (index + 1), pair[0], 0), XlsxCell.Text(M, "B" + (index + 1), pair[1], 0)))))).ToString();
         }
     }

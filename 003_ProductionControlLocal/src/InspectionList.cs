@@ -60,7 +60,7 @@ namespace ProductionControl.Local
                     string yearKey = "year:" + year.Key;
                     var yearItem = new TreeViewItem
                     {
-                        Header = (year.Key == 1 ? "Без даты" : year.Key.ToString()) + "  ·  " + year.Count(),
+                        Header = (year.Key == DateTime.MinValue.Year ? "Без даты" : year.Key.ToString()) + "  ·  " + year.Count(),
                         Tag = yearKey,
                         IsExpanded = query.Length > 0 || expanded.Contains(yearKey) || (!existing.Contains(yearKey) && selectedDate.Year == year.Key)
                     };
@@ -69,7 +69,7 @@ namespace ProductionControl.Local
                         string monthKey = yearKey + ":" + month.Key;
                         string title = CultureInfo.GetCultureInfo("ru-RU").DateTimeFormat.GetMonthName(month.Key);
                         // Undated acts go straight under their year node, with no month level.
-                        TreeViewItem container = year.Key == 1 ? yearItem : new TreeViewItem
+                        TreeViewItem container = year.Key == DateTime.MinValue.Year ? yearItem : new TreeViewItem
                         {
                             Header = char.ToUpper(title[0]) + title.Substring(1) + "  ·  " + month.Count(),
                             Tag = monthKey,

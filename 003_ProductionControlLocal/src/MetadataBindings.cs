@@ -36,23 +36,19 @@ namespace ProductionControl.Local
             context.Find<FrameworkElement>("AgreementFields").Visibility = context.Act.ShowAgreement ? Visibility.Visible : Visibility.Collapsed;
 
             foreach (var name in new[] { "AddGroup", "RemoveGroup", "AddInspector", "ApplyPreset", "SavePreset", "DeletePreset" })
-            {
-                string action = name;
-                context.Find<Button>(name).Click += (sender, args) => MetadataActions.Execute(context, action);
-            }
+                context.Find<Button>(name).Click += (sender, args) => MetadataActions.Execute(context, name);
             // One handler on Root receives TextChanged bubbling up from every text box beneath it,
             // including boxes created later from templates.
             context.Root.AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler((sender, args) => MetadataSave.Changed(context)));
             foreach (var name in new[] { "OrganizationEditor", "DivisionEditor", "InspectionTypeEditor" })
                 context.Find<ComboBox>(name).SelectionChanged += delegate { MetadataSave.Changed(context); };
 
-            var changed = new System.ComponentModel.PropertyChangedEventHandler((sender, args) =>
+            context.ActChanged = new System.ComponentModel.PropertyChangedEventHandler((sender, args) =>
             {
                 if (args.PropertyName == "Number") MetadataNumbering.Refresh(context);
                 if (args.PropertyName == "ShowApproval") context.Find<FrameworkElement>("ApprovalFields").Visibility = context.Act.ShowApproval ? Visibility.Visible : Visibility.Collapsed;
                 if (args.PropertyName == "ShowAgreement") context.Find<FrameworkElement>("AgreementFields").Visibility = context.Act.ShowAgreement ? Visibility.Visible : Visibility.Collapsed;
             });
-            context.ActChanged = changed;
             context.Act.PropertyChanged += context.ActChanged;
         }
     }

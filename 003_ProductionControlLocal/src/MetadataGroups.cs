@@ -60,7 +60,7 @@ namespace ProductionControl.Local
             var selected = context.Find<ListBox>("GroupList").SelectedItem as Commission;
             context.Find<TextBox>("GroupName").DataContext = selected;
             context.Find<TextBox>("GroupName").IsEnabled = selected != null;
-            context.Find<ItemsControl>("CommissionPeopleList").ItemsSource = selected == null ? null : (System.Collections.IEnumerable)selected.People;
+            context.Find<ItemsControl>("CommissionPeopleList").ItemsSource = selected == null ? null : selected.People;
         }
     }
 }

@@ -92,8 +92,7 @@ namespace ProductionControl.Local
                     OrgUnit parent;ancestor=ancestor.ParentId!=null&&byId.TryGetValue(ancestor.ParentId,out parent)?parent:null;
                 }
             }
-            var selected=result.Subtree.ToList();
-            foreach(var id in selected)
+            foreach(var id in result.Subtree.ToList())
             {
                 var chain=new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);OrgUnit ancestor;
                 if(byId.TryGetValue(id,out ancestor))while(ancestor!=null&&chain.Add(ancestor.Id)){result.Visible.Add(ancestor.Id);OrgUnit parent;ancestor=ancestor.ParentId!=null&&byId.TryGetValue(ancestor.ParentId,out parent)?parent:null;}

@@ -39,8 +39,7 @@ public static class RowOrder
             // that have no printed content.
             var previous = act.NumberedRowIds
                 ?? act.Rows.Select(r => r.Id).ToList();
-            var currentRows = Numbered(act);
-            var current = currentRows.Select(r => r.Id).ToList();
+            var current = Numbered(act).Select(r => r.Id).ToList();
             // References are rewritten only when the numbered sequence actually differs.
             bool changed = !previous.SequenceEqual(current);
             if (changed)

@@ -49,8 +49,8 @@ namespace ProductionControl.Local {
 		/// entry enters edit mode, and any other row gets the direction menu.
 		/// </summary>
 		public static void Click(RowView view) {
-			RowEditSnapshot _existingEditor;
-			if(RowEditMode.States.TryGetValue(view.Row,out _existingEditor)){RowEditMode.Save(view);return;}
+			RowEditSnapshot ignored;
+			if(RowEditMode.States.TryGetValue(view.Row,out ignored)){RowEditMode.Save(view);return;}
 			if(CatalogRowEditing.Find(view.Ui,view.Row.CatalogId)==null)Open(view);else RowEditMode.Start(view);
 		}
 
@@ -74,9 +74,8 @@ namespace ProductionControl.Local {
 			// This disabled first item only acts as a heading.
 			menu.Items.Add(new MenuItem { Header="Сохранить в направление", IsEnabled=false });
 			foreach(string direction in CatalogDirections.All(view.Ui)){
-				string choice=direction;
 				var item=new MenuItem { Header=direction };
-				item.Click+= (_,__) => Save(view.Ui,view.Row,choice);
+				item.Click+= (_,__) => Save(view.Ui,view.Row,direction);
 				menu.Items.Add(item);
 			}
 			menu.Closed+= (_,__) => { menu.Tag=DateTime.UtcNow; };
