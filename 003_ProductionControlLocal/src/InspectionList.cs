@@ -23,7 +23,7 @@ namespace ProductionControl.Local
             // shown in a leaf. When it matches the last build, the tree is left as it is, so
             // repeat calls keep its scroll position and selection.
             string fingerprint = query + "\n" + (ui.Current == null ? "" : ui.Current.Id) + "\n" +
-                string.Join("\n", System.Linq.Enumerable.Select(ui.State.Acts, act => string.Join("|",
+                string.Join("\n", ui.State.Acts.Select(act => string.Join("|",
                     act.Id, act.Title, act.Number, act.Date, act.BeginDate, act.EndDate,
                     InspectionKind.Display(act), act.InspectionDirections,
                     act.Organization, act.Division, act.Site,

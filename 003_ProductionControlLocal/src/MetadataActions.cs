@@ -70,7 +70,7 @@ namespace ProductionControl.Local
                     // Presets are matched by trimmed name, ignoring case. Saving under an existing
                     // name overwrites that preset's members and people instead of adding a
                     // duplicate.
-                    var existing = System.Linq.Enumerable.FirstOrDefault(context.Ui.State.CommissionPresets, item => string.Equals(item.Name, selected.Name.Trim(), StringComparison.OrdinalIgnoreCase));
+                    var existing = context.Ui.State.CommissionPresets.FirstOrDefault(item => string.Equals(item.Name, selected.Name.Trim(), StringComparison.OrdinalIgnoreCase));
                     if (existing == null)
                     {
                         existing = new CommissionPreset { Name = selected.Name.Trim() };
