@@ -8,7 +8,7 @@ namespace ProductionControl.Local;
 public class PhotoEntry
 {
     [XmlElement("id")] public string Id { get; set; }
-    /// <summary>Path relative to the task folder.</summary>
+    /// <summary>Path relative to the data folder, Paths.Root.</summary>
     [XmlElement("relativePath")] public string RelativePath { get; set; }
     [XmlElement("caption")] public string Caption { get; set; }
     /// <summary>Show the caption under the picture in print; off for photos that speak for themselves.</summary>
